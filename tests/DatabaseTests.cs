@@ -14,6 +14,8 @@ namespace CKPoolSet.Tests
     /// </summary>
     public class DatabaseTests : IDisposable
     {
+        private const string InsertSql = "INSERT INTO Pools (Id, Name) VALUES (?, ?)";
+
         private string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mdb");
         private DatabaseLgc database = new DatabaseLgc();
 
@@ -40,13 +42,13 @@ namespace CKPoolSet.Tests
 
         private void Insert(int id, string name)
         {
-            this.database.ExecSql("INSERT INTO Pools (Id, Name) VALUES (?, ?)", Values(id, name));
+            this.database.ExecSql(InsertSql, Values(id, name));
         }
 
         private TransEntity InsertEntity(int id, string name)
         {
             TransEntity entity = new TransEntity();
-            entity.Sql = "INSERT INTO Pools (Id, Name) VALUES (?, ?)";
+            entity.Sql = InsertSql;
             entity.SqlParameters.AddRange(Values(id, name));
             return entity;
         }
