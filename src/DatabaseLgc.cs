@@ -82,21 +82,27 @@ namespace CKPoolSet
             // on it to carry that transaction. Without it, Fill throws.
             OleDbTransaction transaction = this.cn.BeginTransaction();
             DataTable dt = new DataTable();
-            OleDbCommand cmd = new OleDbCommand(sql, cn, transaction);
-                
-            for (int i = 0; i < parameters.Length; i++)
+            try
             {
-                // OleDbParameterCollection.Add(object) accepts only OleDbParameter instances and
-                // binds them in the order added. For example, the first added fills the first
-                // placeholder.
-                cmd.Parameters.Add(parameters[i]);
+                OleDbCommand cmd = new OleDbCommand(sql, cn, transaction);
+
+                for (int i = 0; i < parameters.Length; i++)
+                {
+                    // OleDbParameterCollection.Add(object) accepts only OleDbParameter instances and
+                    // binds them in the order added. For example, the first added fills the first
+                    // placeholder.
+                    cmd.Parameters.Add(parameters[i]);
+                }
+
+                OleDbDataAdapter da = new OleDbDataAdapter(cmd);
+
+                da.Fill(dt);
             }
-
-            OleDbDataAdapter da = new OleDbDataAdapter(cmd);
-
-            da.Fill(dt);
-
-            this.CloseData();
+            finally
+            {
+                // Closing ends the pending transaction, also when a parameter or Fill throws.
+                this.CloseData();
+            }
             // Affects only binary serialization of the table, where it gives a more compact form
             // than XML.
             dt.RemotingFormat =SerializationFormat.Binary ;

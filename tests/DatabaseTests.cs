@@ -128,7 +128,7 @@ namespace CKPoolSet.Tests
         }
 
         [Fact]
-        public void GetTable_ReturnsTheMatchingRows_AndTakesOnlyOleDbParameters()
+        public void GetTable_ReturnsTheMatchingRows_TakesOnlyOleDbParameters_AndRecoversFromAFailure()
         {
             this.Insert(1, "North");
             this.Insert(2, "South");
@@ -140,6 +140,8 @@ namespace CKPoolSet.Tests
             Assert.Single(table.Rows);
             Assert.Equal("East", table.Rows[0]["Name"]);
             Assert.Throws<InvalidCastException>(() => new DatabaseLgc().GetTable("SELECT Name FROM Pools WHERE Id = ?", 1));
+            Assert.ThrowsAny<Exception>(() => this.database.GetTable("SELECT Name FROM Missing"));
+            Assert.Equal("North,South,East", this.Names());
         }
 
         [Fact]
