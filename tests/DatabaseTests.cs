@@ -139,7 +139,7 @@ namespace CKPoolSet.Tests
 
             Assert.Single(table.Rows);
             Assert.Equal("East", table.Rows[0]["Name"]);
-            Assert.Throws<InvalidCastException>(() => new DatabaseLgc().GetTable("SELECT Name FROM Pools WHERE Id = ?", 1));
+            Assert.Throws<InvalidCastException>(() => this.database.GetTable("SELECT Name FROM Pools WHERE Id = ?", 1));
             Assert.ThrowsAny<Exception>(() => this.database.GetTable("SELECT Name FROM Missing"));
             Assert.Equal("North,South,East", this.Names());
         }
