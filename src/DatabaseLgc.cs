@@ -119,17 +119,17 @@ namespace CKPoolSet
             this.OpenData();
             // The statement is committed only after ExecuteNonQuery succeeds. Any exception rolls
             // back and closes the connection before it is rethrown.
-            OleDbTransaction trasnaction = this.cn.BeginTransaction();
+            OleDbTransaction transaction = this.cn.BeginTransaction();
             int affectRow = 0;
             try
             {
-                OleDbCommand command = new OleDbCommand(sql, this.cn, trasnaction);
+                OleDbCommand command = new OleDbCommand(sql, this.cn, transaction);
                 affectRow = command.ExecuteNonQuery();
-                trasnaction.Commit();
+                transaction.Commit();
             }
             catch (Exception ex)
             {
-                trasnaction.Rollback();
+                transaction.Rollback();
                 this.CloseData();
                 throw ex;
             }
@@ -152,22 +152,22 @@ namespace CKPoolSet
             this.OpenData();
             // All statements share one transaction, so a failure in any of them rolls back the
             // ones already run.
-            OleDbTransaction trasnaction = this.cn.BeginTransaction();
+            OleDbTransaction transaction = this.cn.BeginTransaction();
             int affectRow = 0;
             try
             {
                 for (int i = 0; i < sql.Count; i++)
                 {
-                    OleDbCommand command = new OleDbCommand(sql[i], this.cn, trasnaction);
+                    OleDbCommand command = new OleDbCommand(sql[i], this.cn, transaction);
                     // Overwritten on each pass, so the result reflects only the last statement's
                     // count. An empty list commits nothing and returns false.
                     affectRow = command.ExecuteNonQuery();
                 }
-                trasnaction.Commit();
+                transaction.Commit();
             }
             catch (Exception ex)
             {
-                trasnaction.Rollback();
+                transaction.Rollback();
                 this.CloseData();
                 throw ex;
             }
@@ -185,11 +185,11 @@ namespace CKPoolSet
         public bool ExecSql(string sql, List<OleDbParameter> sqlParameter)
         {
             this.OpenData();
-            OleDbTransaction trasnaction = this.cn.BeginTransaction();
+            OleDbTransaction transaction = this.cn.BeginTransaction();
             int affectRow = 0;
             try
             {
-                OleDbCommand command = new OleDbCommand(sql, this.cn, trasnaction);
+                OleDbCommand command = new OleDbCommand(sql, this.cn, transaction);
                 for (int i = 0; i < sqlParameter.Count; i++)
                 {
                     // An OleDbParameter can belong to only one command's collection, so each call
@@ -198,11 +198,11 @@ namespace CKPoolSet
                 }
                 affectRow = command.ExecuteNonQuery();
 
-                trasnaction.Commit();
+                transaction.Commit();
             }
             catch (Exception ex)
             {
-                trasnaction.Rollback();
+                transaction.Rollback();
                 this.CloseData();
                 throw ex;
             }
@@ -221,13 +221,13 @@ namespace CKPoolSet
         public bool ExecSqls(List<TransEntity> tranLst)
         {
             this.OpenData();
-            OleDbTransaction trasnaction = this.cn.BeginTransaction();
+            OleDbTransaction transaction = this.cn.BeginTransaction();
             int affectRow = 0;
             try
             {
                 foreach (var tran in tranLst)
                 {
-                    OleDbCommand command = new OleDbCommand(tran.Sql, this.cn, trasnaction);
+                    OleDbCommand command = new OleDbCommand(tran.Sql, this.cn, transaction);
                     // A TransEntity always starts with an empty list, so this check only matters
                     // when the list is null.
                     if (tran.SqlParameters != null)
@@ -241,12 +241,12 @@ namespace CKPoolSet
                     // statements may affect zero rows without changing it.
                     affectRow = command.ExecuteNonQuery();
                 }
-                trasnaction.Commit();
+                transaction.Commit();
 
             }
             catch (Exception ex)
             {
-                trasnaction.Rollback();
+                transaction.Rollback();
                 this.CloseData();
                 throw ex;
             }
