@@ -55,7 +55,7 @@ namespace CKPoolSet
             {
                 DataRow row = dataTable.NewRow();
                 //创建一个DataRow实例,生成一个新的行实例。
-                object[] requird = row.ItemArray;
+                object[] itemArray = row.ItemArray;
                 //生成一个填充datarow的数组集合，用于之后以T类的属性为key查找到datarow的value
                 int count = 0;
                 //定位到第几个属性列的标记
@@ -63,10 +63,10 @@ namespace CKPoolSet
                 {
                     // Values are placed in descriptor order, which matches the column order added
                     // above, so index count lines up with the column.
-                    requird[count] = descriptor.GetValue(entity);
+                    itemArray[count] = descriptor.GetValue(entity);
                     count += 1;
                 }
-                row.ItemArray = requird;
+                row.ItemArray = itemArray;
                 dataTable.Rows.Add(row);
             }
             #endregion
@@ -98,23 +98,23 @@ namespace CKPoolSet
         private static List<T> DoRead<T>(DataTable dataTable)
         {
             // 定义集合
-            Dictionary<string, PropertyInfo> publicPropeoties = new Dictionary<string, PropertyInfo>();
-            PropertyInfo[] propeoties = typeof(T).GetProperties();
+            Dictionary<string, PropertyInfo> publicProperties = new Dictionary<string, PropertyInfo>();
+            PropertyInfo[] properties = typeof(T).GetProperties();
             //创建一个字典储存表中的列名（字段名）和T类的public属性类型的固体属性数据的，以及对应获取每个属性的值得接口
-            foreach (PropertyInfo publicPropety in propeoties)
+            foreach (PropertyInfo publicProperty in properties)
             {
                 // Only properties whose type is in StandardTypes are filled. Nullable, enum and
                 // class-typed properties are skipped.
-                if (!IsBaseType(publicPropety.PropertyType)) continue;
+                if (!IsBaseType(publicProperty.PropertyType)) continue;
                 //判断当前属性是否是标准的属性类型（int，string等）,不是则继续
                 foreach (DataColumn column in dataTable.Columns)
                 {
                     // Matching ignores case. Two properties whose names differ only in case would
                     // map to the same key and make Add throw.
-                    if (publicPropety.Name.ToUpper() == column.ColumnName.ToUpper())
+                    if (publicProperty.Name.ToUpper() == column.ColumnName.ToUpper())
                     {
                         //如果列名（字段名）和T的属性名相同
-                        publicPropeoties.Add(column.ColumnName.ToUpper(), publicPropety);
+                        publicProperties.Add(column.ColumnName.ToUpper(), publicProperty);
                         //字段名为key，属性名为value
                         break;
                     } 
@@ -141,7 +141,7 @@ namespace CKPoolSet
                     //获取当前行实体的列值
                     DataRow row = dataTable.Rows[rowIndex];
                     //如果建的字典与返回参数中的存在则从字典中寻址
-                    if (publicPropeoties.ContainsKey(columnName))
+                    if (publicProperties.ContainsKey(columnName))
                     {
                         //如果获取当前实体对象为null
                         if (row[columnIndex] is System.DBNull)
@@ -152,17 +152,17 @@ namespace CKPoolSet
                             {
                                 // Writes the substitute back into the caller's DataTable, so
                                 // DBNull cells in mapped columns are changed as a side effect.
-                                row[columnIndex] = DefaultForType(publicPropeoties[columnName].PropertyType);
+                                row[columnIndex] = DefaultForType(publicProperties[columnName].PropertyType);
                             }
                         }
                         if (row[columnIndex] == DBNull.Value) continue;
-                        if (IsBaseType(publicPropeoties[columnName].PropertyType))
+                        if (IsBaseType(publicProperties[columnName].PropertyType))
                         {
                             try
                             {
                                 // When conversion or assignment throws, the property keeps the
                                 // value it had after construction.
-                                publicPropeoties[columnName].SetValue(t, Convert.ChangeType(row[columnIndex], publicPropeoties[columnName].PropertyType), null);
+                                publicProperties[columnName].SetValue(t, Convert.ChangeType(row[columnIndex], publicProperties[columnName].PropertyType), null);
                             }
                             catch 
                             {
