@@ -14,7 +14,7 @@ namespace CKPoolSet
         /// the same instance share that connection.
         /// </summary>
         DatabaseLgc access = new DatabaseLgc();
-        #region IDBHandle 成员
+        #region IDBHandler 成员
 
         public int Execute(string sql)
         {
